@@ -28,14 +28,14 @@ namespace UnitTests
         public void OpenLogSession_invalidPath1()
         {
             CsvLogger logger = new CsvLogger();
-            Assert.IsTrue(!logger.OpenLogSession(@"X:\Blah\"));
+            Assert.IsTrue(!logger.OpenLogSession("X:/Blah/"));
         }
 
         [TestMethod]
         public void OpenLogSession_invalidPath2()
         {
             CsvLogger logger = new CsvLogger();
-            Assert.IsTrue(!logger.OpenLogSession("???"));
+            Assert.IsTrue(!logger.OpenLogSession("???/"));
         }
 
         [TestMethod]
