@@ -144,6 +144,32 @@ namespace UnitTests
         }
 
         [TestMethod]
+        public void StreamWriteTest_HeaderOnceThenRecords()
+        {
+            CsvLogger logger = new CsvLogger();
+            LogMessage first = new LogMessage();
+            LogMessage second = new LogMessage();
+
+            first.VehicleLattitude = 52.5f;
+            first.VehicleFlightMode = "HOVER";
+            second.VehicleAltitudeASL = 120.25f;
+            second.VehicleMessage = "Landing";
+
+            Assert.IsTrue(logger.OpenLogSession("lines.csv"));
+            logger.WriteLogMessage(first);
+            logger.WriteLogMessage(second);
+            Assert.IsTrue(logger.CloseLogSession());
+
+            string[] lines = File.ReadAllText("lines.csv").Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            File.Delete("lines.csv");
+
+            Assert.AreEqual(3, lines.Length);
+            Assert.AreEqual("UTC Time;Lattitude;Longitude;ASL;AGL;Battery Voltage;Battery Current;Airspeed;Groundspeed;Roll;Pitch;Yaw;VTOL Status;Flight Mode;System Message;", lines[0]);
+            Assert.AreEqual(first.GetRecord(), lines[1]);
+            Assert.AreEqual(second.GetRecord(), lines[2]);
+        }
+
+        [TestMethod]
         public void StreamWriteTest_3()
         {
             CsvLogger logger = new CsvLogger();
