@@ -54,7 +54,7 @@ namespace CSVLogger
                 AddTextToStream(header);
             }
 
-            // Convert loggerMessage to valueToWrite
+            // Convert message to valueToWrite
             valueToWrite = message.GetRecord();
 
             // Write it

@@ -56,7 +56,7 @@ namespace UnitTests
 
 
         [TestMethod]
-        public void LoggerMessage_Constructor_1()
+        public void LogMessage_Constructor_1()
         {
             LogMessage message = new LogMessage();
 
@@ -68,7 +68,7 @@ namespace UnitTests
         }
 
         [TestMethod]
-        public void LoggerMessage_Constructor_2()
+        public void LogMessage_Constructor_2()
         {
             LogMessage message = new LogMessage();
 
